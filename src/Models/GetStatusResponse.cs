@@ -1,0 +1,6 @@
+namespace ZebraPrintServer.Models
+{
+    public class GetStatusResponse : ResponseBase<GetStatusResponseData>
+    {
+    }
+}

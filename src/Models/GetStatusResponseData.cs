@@ -1,0 +1,8 @@
+namespace ZebraPrintServer.Models
+{
+    public class GetStatusResponseData
+    {
+        public string ServerTime { get; set; }
+        public VersionInfo VersionInfo { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZebraPrintServer.Models
+{
+    public class GetUsbPrintersResponse : ResponseBase<UsbPrinter[]>
+    {
+
+    }
+}

@@ -1,0 +1,12 @@
+namespace ZebraPrintServer.Models
+{
+    public class PrinterConnectionType
+    {
+        public const string Driver = "driver";
+        public const string Direct = "direct";
+
+        public PrinterConnectionType()
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZebraPrintServer.Models
+{
+    public class ResponseBase<TData> : ResponseBaseFields
+    {
+        public TData Data { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using ZebraPrintServer.Models;
+
+namespace ZebraPrintServer.Services
+{
+    public interface IAppVersionService
+    {
+        VersionInfo GetVersion();
+    }
+}
