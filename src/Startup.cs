@@ -2,7 +2,6 @@ using System.Linq;
 using System.Net.Http.Formatting;
 using System.Net.Http.Headers;
 using System.Web.Http;
-using Microsoft.Owin.Extensions;
 using Newtonsoft.Json.Serialization;
 using Owin;
 using Unity;
