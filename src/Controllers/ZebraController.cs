@@ -29,7 +29,7 @@ namespace ZebraPrintServer.Controllers
             string fileName = null;
             byte[] fileContent = null;
 
-            if (Request.Content.IsMimeMultipartContent("multipart/form-data"))
+            if (Request.Content.IsMimeMultipartContent("form-data"))
             {
                 var provider = new MultipartMemoryStreamProvider();
                 await Request.Content.ReadAsMultipartAsync(provider);
