@@ -69,7 +69,7 @@ namespace ZebraPrintServer
             {
                 var procInfo = new ProcessStartInfo
                 {
-                    FileName = Process.GetCurrentProcess().ProcessName,
+                    FileName = Process.GetCurrentProcess().MainModule.FileName,
                     Arguments = Environment.CommandLine + " --startup-delay 3000", // The delayed start is necessary to release the port
                     UseShellExecute = false,
                 };
