@@ -49,9 +49,16 @@ namespace ZebraPrintServer.PrinterConnector
                 else if(connectionType == PrinterConnectionType.Driver)
                 {
                     DriverPrinterConnection connection = new DriverPrinterConnection(printerAddress);
-                    connection.Open();
+                    try
+                    {
+                        connection.Open();
 
-                    res = GetPrinterStatus(connection);
+                        res = GetPrinterStatus(connection);
+                    }
+                    finally
+                    {
+                        connection.Close();
+                    }
                 }
                 else
                 {
@@ -98,9 +105,20 @@ namespace ZebraPrintServer.PrinterConnector
             else if(connectionType == PrinterConnectionType.Driver)
             {
                 DriverPrinterConnection connection = new DriverPrinterConnection(printerAddress);
-                connection.Open();
+                try
+                {
+                    connection.Open();
 
-                connection.Write(data);
+                    connection.Write(data);
+                }
+                finally
+                {
+                    connection.Close();
+                }
+            }
+            else
+            {
+                throw new ArgumentException($"Unsupported connection type '{connectionType}'");
             }
         }
 
@@ -129,9 +147,20 @@ namespace ZebraPrintServer.PrinterConnector
             else if(connectionType == PrinterConnectionType.Driver)
             {
                 var connection = new DriverPrinterConnection(printerAddress);
-                connection.Open();
-                byte[] bytes = Encoding.UTF8.GetBytes(zpl);
-                connection.Write(bytes);
+                try
+                {
+                    connection.Open();
+                    byte[] bytes = Encoding.UTF8.GetBytes(zpl);
+                    connection.Write(bytes);
+                }
+                finally
+                {
+                    connection.Close();
+                }
+            }
+            else
+            {
+                throw new ArgumentException($"Unsupported connection type '{connectionType}'");
             }
         }
 

@@ -67,12 +67,18 @@ namespace ZebraPrintServer.Tests
             return Post(path, new StringContent(JObject.FromObject(body).ToString(), Encoding.UTF8, "application/json"));
         }
 
-        private MultipartFormDataContent UploadForm()
+        // Mono refuses to open a file for itself alone while a connection of this process still holds it.
+        private void AssertPrinterClosed()
+        {
+            new FileStream(_printer, FileMode.Open, FileAccess.Read, FileShare.None).Dispose();
+        }
+
+        private MultipartFormDataContent UploadForm(string connectionType = "direct")
         {
             return new MultipartFormDataContent
             {
                 { new StringContent(_printer), "printerAddress" },
-                { new StringContent("direct"), "connectionType" },
+                { new StringContent(connectionType), "connectionType" },
                 { new StringContent("logo.grf"), "fileName" }
             };
         }
@@ -93,6 +99,7 @@ namespace ZebraPrintServer.Tests
             Assert.Equal("ok", (string)(await Post("print", new { printer = _printer, connectionType = "direct", zpl = "^XA^FDHi^FS^XZ" }))["status"]);
             Assert.Equal("ok", (string)(await Post("print", new { printer = _printer, connectionType = "driver", zpl = "^XA^XZ" }))["status"]);
             Assert.Equal("^XA^FDHi^FS^XZ^XA^XZ", File.ReadAllText(_printer));
+            AssertPrinterClosed();
 
             JObject res = await Post("print", new { printer = _printer + "9", connectionType = "direct", zpl = "^XA^XZ" });
             Assert.Equal("error", (string)res["status"]);
@@ -111,6 +118,11 @@ namespace ZebraPrintServer.Tests
             Assert.Equal("ok", (string)(await Post("upload-file", form))["status"]);
             string header = string.Join(Environment.NewLine, "! CISDFCRC16", "0000", "LOGO.GRF", "00000003", "0000", "");
             Assert.Equal(Encoding.UTF8.GetBytes(header).Concat(new byte[] { 1, 2, 255 }), File.ReadAllBytes(_printer));
+
+            form = UploadForm("driver");
+            form.Add(new ByteArrayContent(new byte[] { 1 }), "file", "logo.grf");
+            Assert.Equal("ok", (string)(await Post("upload-file", form))["status"]);
+            AssertPrinterClosed();
         }
 
         [Fact]
@@ -144,6 +156,7 @@ namespace ZebraPrintServer.Tests
             JObject res = await Post("printers/get-status", new { printerAddress = _printer, connectionType = "driver" });
             Assert.Equal("error", (string)res["status"]);
             Assert.Equal("Printer is paused", (string)res["errorMsg"]);
+            AssertPrinterClosed();
 
             Assert.Equal("Unknown connection type", (string)(await Post("printers/get-status", new { printerAddress = _printer, connectionType = "serial" }))["errorMsg"]);
         }
