@@ -85,11 +85,11 @@ namespace ZebraPrintServer
             for (int i = 0; i < args.Length; i++)
             {
                 var arg = args[i];
-                if(arg == "--address")
+                if(arg == "--address" && i + 1 < args.Length)
                 {
                     ret.Address = args[++i];
                 }
-                else if(arg == "--startup-delay")
+                else if(arg == "--startup-delay" && i + 1 < args.Length)
                 {
                     if(int.TryParse(args[++i], out int delayMs))
                     {
