@@ -22,7 +22,7 @@ namespace ZebraPrintServer.Controllers
 
         // See https://github.com/zebra/link-os-sdk-dotnet/tree/main/guide/learningCenterExternal/Demos/Demo03/UploadAnyType as an example of the ZPL parsing
         [HttpPost, Route("upload-file")]
-        public async Task<UploadFileResponse> Test()
+        public async Task<UploadFileResponse> UploadFile()
         {
             string printerAddress = null;
             string connectionType = null;
