@@ -5,11 +5,11 @@ namespace ZebraPrintServer.Controllers
 {
     public class ProcessController : ApiController
     {
-        private readonly IPrinterConnector _dc;
+        private readonly IPrinterConnector _printerConnector;
 
-        public ProcessController(IPrinterConnector dc)
+        public ProcessController(IPrinterConnector printerConnector)
         {
-            _dc = dc;
+            _printerConnector = printerConnector;
         }
 
         [HttpGet, Route("restart")]

@@ -13,11 +13,11 @@ namespace ZebraPrintServer.Controllers
 {
     public class ZebraController : ApiController
     {
-        private readonly IPrinterConnector _dc;
+        private readonly IPrinterConnector _printerConnector;
 
-        public ZebraController(IPrinterConnector dc)
+        public ZebraController(IPrinterConnector printerConnector)
         {
-            _dc = dc;
+            _printerConnector = printerConnector;
         }
 
         // See https://github.com/zebra/link-os-sdk-dotnet/tree/main/guide/learningCenterExternal/Demos/Demo03/UploadAnyType as an example of the ZPL parsing
@@ -85,7 +85,7 @@ namespace ZebraPrintServer.Controllers
 
                 byte[] allBytes = allBytesList.ToArray();
                 
-                _dc.WriteData(printerAddress, connectionType, allBytes);
+                _printerConnector.WriteData(printerAddress, connectionType, allBytes);
 
                 return new UploadFileResponse
                 {
@@ -107,7 +107,7 @@ namespace ZebraPrintServer.Controllers
         {
             try
             {
-                _dc.SendZpl(request.Printer, request.ConnectionType, request.Zpl);
+                _printerConnector.SendZpl(request.Printer, request.ConnectionType, request.Zpl);
                 return new PrintResponse
                 {
                     Status = ResponseStatus.OK
@@ -130,7 +130,7 @@ namespace ZebraPrintServer.Controllers
             {
                 GetUsbPrintersResponse ret = new GetUsbPrintersResponse
                 {
-                    Data = _dc.GetUsbPrinters().ToArray()
+                    Data = _printerConnector.GetUsbPrinters().ToArray()
                 };
 
                 return ret;
@@ -148,7 +148,7 @@ namespace ZebraPrintServer.Controllers
         [HttpPost, Route("printers/test-connection")]
         public TestConnectionResponse TestConnection([FromBody] TestConnectionRequest request)
         {
-            var result = _dc.TestConnection(request.PrinterAddress, request.ConnectionType);
+            var result = _printerConnector.TestConnection(request.PrinterAddress, request.ConnectionType);
             
             TestConnectionResponse ret = new TestConnectionResponse();
             ret.Status = result.Success ? ResponseStatus.OK : ResponseStatus.Error;
@@ -160,7 +160,7 @@ namespace ZebraPrintServer.Controllers
         [HttpPost, Route("printers/get-status")]
         public GetPrinterStatusResponse GetPrinterStatus([FromBody] GetPrinterStatusRequest request)
         {
-            var prnStatus = _dc.GetPrinterStatus(request.PrinterAddress, request.ConnectionType);
+            var prnStatus = _printerConnector.GetPrinterStatus(request.PrinterAddress, request.ConnectionType);
 
             GetPrinterStatusResponse res = new GetPrinterStatusResponse
             {
